@@ -524,7 +524,7 @@ namespace HighlightEffect
                             {
                                 // && binds tighter than ||, so these are two separate axis bands,
                                 // each w pixels to either side.
-                                if ((AmountX <= (Amount7Scaled)) && (AmountX >= -(Amount7Scaled)) || (AmountY <= (Amount7Scaled)) && (AmountY > -(Amount7Scaled)))
+                                if ((AmountX <= (Amount7Scaled)) && (AmountX >= -(Amount7Scaled)) || (AmountY <= (Amount7Scaled)) && (AmountY >= -(Amount7Scaled)))
                                 {
                                     hr = (int)(tr*(1-mult3)+hr*mult3);
                                     hg = (int)(tg*(1-mult3)+hg*mult3);
@@ -534,7 +534,7 @@ namespace HighlightEffect
                             }
                             if (twarp <= Amount6Scaled)
                             {
-                                if ((AmountX <= (Amount7Scaled2)) && (AmountX >= -(Amount7Scaled2)) || (AmountY <= (Amount7Scaled2)) && (AmountY > -(Amount7Scaled2)))
+                                if ((AmountX <= (Amount7Scaled2)) && (AmountX >= -(Amount7Scaled2)) || (AmountY <= (Amount7Scaled2)) && (AmountY >= -(Amount7Scaled2)))
                                 {
                                     hr = (int)(rr*(1-mult3)+hr*mult3);
                                     hg = (int)(rg*(1-mult3)+hg*mult3);
@@ -989,20 +989,20 @@ namespace HighlightEffect
 
                         case 5://Saturn
 
-                            // This factor runs from 0 at the middle radius to 1 at the outer
-                            // radius. It is computed before the clamp below, so it still uses the
-                            // unclamped middle radius. It is a double division, so equal middle
-                            // and outer radii give infinity or NaN rather than an exception.
-                            double Venus_Cos_Factor = (double)(twarp-Amount5Scaled)/(double)(Amount6Scaled-Amount5Scaled);
-                            // Across the planet disc this runs from 0 at the centre (secondary
-                            // colour) to 1 at the inner radius (primary colour).
-                            double cosmulang9 = (double)dist/(double)Amount4Scaled;
                             // This stops the ring from starting inside the planet. It has to come
-                            // after Venus_Cos_Factor, which keeps the unclamped value.
+                            // before Venus_Cos_Factor, so every pixel gets the clamped value.
                             if (Amount5Scaled < Amount4Scaled)
                             {
                                 Amount5Scaled = Amount4Scaled;
                             }
+                            // This factor runs from 0 at the middle radius to 1 at the outer
+                            // radius. It uses the middle radius clamped above. It is a double
+                            // division, so equal middle and outer radii give infinity or NaN
+                            // rather than an exception.
+                            double Venus_Cos_Factor = (double)(twarp-Amount5Scaled)/(double)(Amount6Scaled-Amount5Scaled);
+                            // Across the planet disc this runs from 0 at the centre (secondary
+                            // colour) to 1 at the inner radius (primary colour).
+                            double cosmulang9 = (double)dist/(double)Amount4Scaled;
                             // The three blocks must run in this order. The ring half with AmountY
                             // > 0 is painted first and the disc covers it. The other half is
                             // painted after the disc and lies over it, so the ring seems to pass
