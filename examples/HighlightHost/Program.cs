@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Globalization;
@@ -117,7 +118,7 @@ namespace HighlightHost
             {
                 Property property = control.Property;
                 Console.WriteLine("  {0} \"{1}\" {2}, default {3}, range {4}", property.Name, control.ControlProperties[ControlInfoPropertyNames.DisplayName], control.ControlType, property.DefaultValue, "[" + property.MinValue + "] .. [" + property.MaxValue + "]");
-                foreach (var valueName in control.ValueDisplayNames)
+                foreach (KeyValuePair<object, string> valueName in control.ValueDisplayNames)
                 {
                     Console.WriteLine("    {0} = {1}", (int)valueName.Key, valueName.Value);
                 }
