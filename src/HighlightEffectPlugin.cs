@@ -562,9 +562,10 @@ namespace HighlightEffect
 
                         case 1: //rainbow flare
 
-                            // relationr has 0.001 added, so it is never exactly 0.
+                            // relationr has 0.001 added, so it is never exactly 0. A rainbowfactor
+                            // of 0 counts as 1.
                             int rainbowfactor = (Amount5Scaled+Amount6Scaled)/2;
-                            double relationr = (double)twarp/(double)rainbowfactor + 0.001;
+                            double relationr = (double)twarp/(double)Math.Max(rainbowfactor, 1) + 0.001;
 
 
                             if (twarp <= Amount4Scaled)
@@ -603,15 +604,14 @@ namespace HighlightEffect
                                 dimension=19;
                                 rads_per_step = topang / dimension;
                                 Amount7Scaled15 = Amount7Scaled*halfang/720;
-                                // drainbowf is 0 when the middle and outer radii are equal. The
-                                // division above is done in double, so it yields NaN or infinity
-                                // instead of throwing.
+                                // drainbowf is 0 when the middle and outer radii are equal. It then
+                                // counts as 1 below, so that one-pixel ring gets full strength.
                                 int drainbowf = Amount6Scaled-Amount5Scaled;
                                 // rmult2 runs from -0.5 at the middle radius to 0.5 at the outer
                                 // radius, and rmult3 = cos(rmult2*π) peaks at 1 midway. Example
                                 // with radii 56 and 84: drainbowf is 28, twarp 70 gives 0 and so
                                 // full strength, while twarp 56 gives cos(-π/2) = 0.
-                                double rmult2 = ((double)(twarp-Amount5Scaled-(drainbowf / 2)) / (double)drainbowf);
+                                double rmult2 = ((double)(twarp-Amount5Scaled-(drainbowf / 2)) / (double)Math.Max(drainbowf, 1));
                                 double rmult3 = Math.Cos(rmult2*Math.PI);
                                 double rmult4 = (1-rmult3);
                                 for (qn = 0; qn < dimension; qn++)
@@ -691,8 +691,8 @@ namespace HighlightEffect
 
                             // false_sun_factor is 0 at the centre and 1 at half the inner radius.
                             // Amount4Scaled/2 is integer division, so an inner radius of 0 or 1
-                            // makes the double divisor 0.
-                            double false_sun_factor = (double)twarp/(double)(Amount4Scaled/2);
+                            // makes it 0, and then it counts as 1.
+                            double false_sun_factor = (double)twarp/(double)Math.Max(Amount4Scaled/2, 1);
                             if (twarp <= Amount6Scaled)
                             {
                                 sr = (int)(rr*(1-mult3)+tr*mult3);
@@ -996,13 +996,14 @@ namespace HighlightEffect
                                 Amount5Scaled = Amount4Scaled;
                             }
                             // This factor runs from 0 at the middle radius to 1 at the outer
-                            // radius. It uses the middle radius clamped above. It is a double
-                            // division, so equal middle and outer radii give infinity or NaN
-                            // rather than an exception.
-                            double Venus_Cos_Factor = (double)(twarp-Amount5Scaled)/(double)(Amount6Scaled-Amount5Scaled);
+                            // radius. It uses the middle radius clamped above. Equal middle and
+                            // outer radii count as 1 apart, so that one-pixel ring is the primary
+                            // colour.
+                            double Venus_Cos_Factor = (double)(twarp-Amount5Scaled)/(double)Math.Max(Amount6Scaled-Amount5Scaled, 1);
                             // Across the planet disc this runs from 0 at the centre (secondary
-                            // colour) to 1 at the inner radius (primary colour).
-                            double cosmulang9 = (double)dist/(double)Amount4Scaled;
+                            // colour) to 1 at the inner radius (primary colour). An inner radius of
+                            // 0 counts as 1.
+                            double cosmulang9 = (double)dist/(double)Math.Max(Amount4Scaled, 1);
                             // The three blocks must run in this order. The ring half with AmountY
                             // > 0 is painted first and the disc covers it. The other half is
                             // painted after the disc and lies over it, so the ring seems to pass
@@ -1111,8 +1112,9 @@ namespace HighlightEffect
                                 double Amount7S15more = Amount7Scaled15*0.25;
                                 // quadafin is 0 on the spoke's centre line and 1 at its edge, so
                                 // the spoke fades into the source. Example with width 2: π/10*0.25
-                                // gives a half-width of about 0.0785 rad (4.5°).
-                                double quadafin = Math.Abs(((Amount3more - halfang*quadlayers)/(Amount7S15more)));
+                                // gives a half-width of about 0.0785 rad (4.5°). Width 0 leaves the
+                                // centre line alone, and the floor of 1e-9 keeps 0/0 off it.
+                                double quadafin = Math.Abs(((Amount3more - halfang*quadlayers)/Math.Max(Amount7S15more, 1e-9)));
                                 if ((twarp <= Amount6Scaled)&&(Amount3more >= (quadlayers * halfang)-Amount7S15more)&&(Amount3more <= (quadlayers * halfang)+Amount7S15more))
                                 {
                                     sr = (int)(rr*(1-cosmulang1)+tr*cosmulang1);
@@ -1244,10 +1246,11 @@ namespace HighlightEffect
                                 double Amount7S15more2 = Amount7Scaled15*0.25;
                                 // Each radius gets its own band width. The outer layer uses a
                                 // quarter of Amount7Scaled15, the middle layer half, and the inner
-                                // layer all of it, so the rays widen toward the centre.
-                                double quadafin = Math.Abs(((Amount3more - tpi12 - tpi6*jj)/(Amount7Scaled15)));
-                                double quadafin2 = Math.Abs(((Amount3more - tpi12 - tpi6*jj)/(Amount7S15more)));
-                                double quadafin3 = Math.Abs(((Amount3more - tpi12 - tpi6*jj)/(Amount7S15more2)));
+                                // layer all of it, so the rays widen toward the centre. At width 0,
+                                // the floor of 1e-9 keeps 0/0 off the centre lines.
+                                double quadafin = Math.Abs(((Amount3more - tpi12 - tpi6*jj)/Math.Max(Amount7Scaled15, 1e-9)));
+                                double quadafin2 = Math.Abs(((Amount3more - tpi12 - tpi6*jj)/Math.Max(Amount7S15more, 1e-9)));
+                                double quadafin3 = Math.Abs(((Amount3more - tpi12 - tpi6*jj)/Math.Max(Amount7S15more2, 1e-9)));
                                 if ((twarp <= Amount6Scaled)&&(Amount3more >= (jj * tpi6)+tpi12-Amount7S15more2)&&(Amount3more <= (jj * tpi6)+tpi12+Amount7S15more2))
                                 {
                                     sr = (int)(rr*(1-mult3)+tr*mult3);
@@ -1329,7 +1332,7 @@ namespace HighlightEffect
                             {
                                 double Slope17 = Math.Atan2(AmountY,Math.Abs(AmountX));
                                 Amount7Scaled15 = Amount7Scaled*Math.PI/180;
-                                double anot17 =  Math.Abs((Slope17 - PI10 - ang5*jh)/Amount7Scaled15);
+                                double anot17 =  Math.Abs((Slope17 - PI10 - ang5*jh)/Math.Max(Amount7Scaled15, 1e-9));
 
                                 if ((twarp <= Amount6Scaled)&&(Slope17 >= (jh * ang5)+PI10-Amount7Scaled15)&&(Slope17 <= (jh * ang5)+PI10+Amount7Scaled15))
                                 {
@@ -1365,9 +1368,10 @@ namespace HighlightEffect
                                     double analogy = (anot27*anot27*anot27);
                                     double ba = Math.Abs(Slope17 - ((jj * ang5) + PI10));
                                     // (ba+analogy)-(ba-analogy) equals 2*analogy, so fab runs from
-                                    // 0 on the ray centre to 0.5 at the band edge.
+                                    // 0 on the ray centre to 0.5 at the band edge. At width 0,
+                                    // the floor of 1e-9 keeps 0/0 off the ray centre.
                                     double vb = (ba+analogy-(ba-analogy));
-                                    double fab = (ba/vb);
+                                    double fab = (ba/Math.Max(vb, 1e-9));
 
                                     if ((Slope17 >= (jj * ang5)+PI10-analogy)&&(Slope17 <= (jj * ang5)+PI10+analogy))
                                     {
@@ -1420,7 +1424,7 @@ namespace HighlightEffect
                                 rads_per_step = topang / dimension;
                                 Amount7Scaled15 = Amount7Scaled*halfang/720;
                                 int drainbowf = Amount6Scaled-Amount5Scaled;
-                                double rmult2 = ((double)(twarp-Amount5Scaled-(drainbowf / 2)) / (double)drainbowf);
+                                double rmult2 = ((double)(twarp-Amount5Scaled-(drainbowf / 2)) / (double)Math.Max(drainbowf, 1));
                                 double rmult3 = Math.Cos(rmult2*Math.PI);
                                 double rmult4 = (1-rmult3);
                                 for (qn = 0; qn < dimension; qn++)

@@ -37,9 +37,12 @@ namespace PaintDotNet.Effects
         /// </summary>
         public PdnRegion Selection { get; set; }
 
+        /// <summary>
+        /// The selection clipped to boundingRectangle, or all of it when there is no selection.
+        /// </summary>
         public PdnRegion GetSelection(Rectangle boundingRectangle)
         {
-            return Selection ?? new PdnRegion(boundingRectangle);
+            return Selection == null ? new PdnRegion(boundingRectangle) : new PdnRegion(Rectangle.Intersect(Selection.GetBoundsInt(), boundingRectangle));
         }
     }
 

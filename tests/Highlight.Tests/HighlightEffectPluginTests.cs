@@ -149,6 +149,10 @@ namespace Highlight.Tests
 
             Assert.Equal(new[] { new Point(75, 40) }, Points(dst).Where(p => dst[p.X, p.Y] == Secondary));
             Assert.All(Points(dst).Where(p => !selection.Contains(p)), p => Assert.Equal(Source, dst[p.X, p.Y]));
+
+            // A selection past the image's edge counts only its part inside the image.
+            Surface clipped = Render(Create(new PdnRegion(new Rectangle(40, 30, 100, 100))));
+            Assert.Equal(new[] { new Point(70, 55) }, Points(clipped).Where(p => clipped[p.X, p.Y] == Secondary));
         }
 
         [Fact]
@@ -169,6 +173,25 @@ namespace Highlight.Tests
             Assert.Equal(Pixels(Render(effect, "Amount8", 10.0, "Amount10", ColorBgra.ToOpaqueInt32(Secondary))), black);
             Assert.Equal(Pixels(Render(effect, "Amount8", 10.0, "Amount10", 0xafafaf, "Amount9", Options.Amount9Option11)), blackHalo);
             Assert.NotEqual(Pixels(Render(effect, "Amount8", 10.0, "Amount10", ColorBgra.ToOpaqueInt32(Secondary), "Amount9", Options.Amount9Option11)), blackHalo);
+        }
+
+        [Fact]
+        public void NoTypeErasesPixelsAtSizeNearZeroWidthZeroOrEqualMiddleAndOuterRadii()
+        {
+            // Each of these makes some type's blend weight a division by zero.
+            object[][] settings =
+            {
+                new object[] { "Amount8", 0.01 },
+                new object[] { "Amount7", 0.0 },
+                new object[] { "Amount5", 3.0, "Amount6", 2.0, "Amount7", 4.0, "Amount8", 10.0 }
+            };
+            HighlightEffectPlugin effect = Create();
+            string[] erased = (from setting in settings
+                               from object type in Enum.GetValues(typeof(Options))
+                               where Pixels(Render(effect, setting.Concat(new[] { "Amount9", type }).ToArray())).Any(pixel => pixel.A == 0)
+                               select type + " with " + string.Join(" ", setting)).ToArray();
+
+            Assert.Empty(erased);
         }
 
         [Fact]
