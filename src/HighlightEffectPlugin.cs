@@ -712,9 +712,7 @@ namespace HighlightEffect
                                 rads_per_step = topang / dimension;
                                 Amount7Scaled15 = Amount7Scaled*Math.PI/720;
 
-                                // The bound 11 must match dimension for rads_per_step to span a
-                                // full turn.
-                                for (int qqn = 0; qqn < 11; qqn++)
+                                for (int qqn = 0; qqn < dimension; qqn++)
                                 {
                                     if (
                                      (slope1 >= Math.Tan((qqn - 0.0) * rads_per_step - Amount7Scaled15) && slope1 <= Math.Tan((qqn - 0.0) * rads_per_step + Amount7Scaled15))
@@ -750,7 +748,7 @@ namespace HighlightEffect
                                 Amount7Scaled15 = Amount7Scaled*Math.PI/360;
                                 rads_per_step = topang / dimension;
 
-                                for (qn = 0; qn < 11; qn++)
+                                for (qn = 0; qn < dimension; qn++)
                                 {
                                     if (
                                      (slope1 >= Math.Tan((qn - 0.0) * rads_per_step + hexang - Amount7Scaled15) && slope1 <= Math.Tan((qn - 0.0) * rads_per_step + hexang + Amount7Scaled15))
@@ -929,14 +927,14 @@ namespace HighlightEffect
                             {
                                 //blur inner
                                 dimension=18;
-                                rads_per_step = topang / 18.0;
+                                rads_per_step = topang / dimension;
                                 // twarp/Amount4Scaled is integer division. It is 0 inside the
                                 // inner radius and 1 only on it. Amount4Scaled is at least 1 here
                                 // because 0 < twarp <= Amount4Scaled.
                                 Amount7Scaled15 = Amount7Scaled*Math.PI/180 + twarp/Amount4Scaled*Amount7Scaled;
 
 
-                                for (qn = 0; qn < 18; qn++)
+                                for (qn = 0; qn < dimension; qn++)
                                 {
                                     if (
                                      (twarp >0 ) && ( slope1 >= Math.Tan((qn - 0.0) * rads_per_step - Amount7Scaled15) && slope1 <= Math.Tan((qn - 0.0) * rads_per_step + Amount7Scaled15))
@@ -1068,11 +1066,10 @@ namespace HighlightEffect
 
                         case 6://TNT
 
-                            double rsum = 13;
-                            dimension = (int)rsum;
+                            dimension = 13;
 
                             int layers, quadlayers;
-                            rads_per_step = topang / rsum;
+                            rads_per_step = topang / dimension;
                             Amount7Scaled15 = Amount7Scaled*Math.PI/180;
                             // cosh is even, so a slope and its negative give the same value and
                             // the 13-step pattern is mirrored across both axes.
@@ -1082,7 +1079,7 @@ namespace HighlightEffect
 
                             // The twarp test does not depend on layers, so all 13 passes share the
                             // middle-radius limit.
-                            for (layers = 0; layers < 13; layers++)
+                            for (layers = 0; layers < dimension; layers++)
                             {
                                 if (twarp <= Amount5Scaled)
                                 {
