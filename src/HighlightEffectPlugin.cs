@@ -473,8 +473,8 @@ namespace HighlightEffect
                                     // measured from the other axis, so each step draws a line
                                     // through the centre in two orientations.
                                     if (
-                                     (slope1 >= Math.Tan((qn - 0.0) * rads_per_step - Amount7Scaled15) && slope1 <= Math.Tan((qn - 0.0) * rads_per_step + Amount7Scaled15))
-                                     || (slope2 >= Math.Tan((qn - 0.0) * rads_per_step - Amount7Scaled15) && slope2 <= Math.Tan((qn - 0.0) * rads_per_step + Amount7Scaled15))
+                                     (slope1 >= Math.Tan(qn * rads_per_step - Amount7Scaled15) && slope1 <= Math.Tan(qn * rads_per_step + Amount7Scaled15))
+                                     || (slope2 >= Math.Tan(qn * rads_per_step - Amount7Scaled15) && slope2 <= Math.Tan(qn * rads_per_step + Amount7Scaled15))
                                        )
                                     {
                                         // The secondary colour fades into the tint as mult rises.
@@ -576,8 +576,8 @@ namespace HighlightEffect
                                 for (qn = 0; qn < dimension; qn++)
                                 {
                                     if (
-                                     (slope1 >= Math.Tan((qn - 0.0) * rads_per_step - Amount7Scaled15) && slope1 <= Math.Tan((qn - 0.0) * rads_per_step + Amount7Scaled15))
-                                     || (slope2 >= Math.Tan((qn - 0.0) * rads_per_step - Amount7Scaled15) && slope2 <= Math.Tan((qn - 0.0) * rads_per_step + Amount7Scaled15))
+                                     (slope1 >= Math.Tan(qn * rads_per_step - Amount7Scaled15) && slope1 <= Math.Tan(qn * rads_per_step + Amount7Scaled15))
+                                     || (slope2 >= Math.Tan(qn * rads_per_step - Amount7Scaled15) && slope2 <= Math.Tan(qn * rads_per_step + Amount7Scaled15))
                                        )
                                     {
                                         // The three channels swing ±0x80 around the tint, 120°
@@ -617,8 +617,8 @@ namespace HighlightEffect
                                 for (qn = 0; qn < dimension; qn++)
                                 {
                                     if (
-                                     (slope1 >= Math.Tan((qn - 0.0) * rads_per_step - Amount7Scaled15) && slope1 <= Math.Tan((qn - 0.0) * rads_per_step + Amount7Scaled15))
-                                     || (slope2 >= Math.Tan((qn - 0.0) * rads_per_step - Amount7Scaled15) && slope2 <= Math.Tan((qn - 0.0) * rads_per_step + Amount7Scaled15))
+                                     (slope1 >= Math.Tan(qn * rads_per_step - Amount7Scaled15) && slope1 <= Math.Tan(qn * rads_per_step + Amount7Scaled15))
+                                     || (slope2 >= Math.Tan(qn * rads_per_step - Amount7Scaled15) && slope2 <= Math.Tan(qn * rads_per_step + Amount7Scaled15))
                                        )
                                     {
                                         int cosmulangx = (int)(Math.Sin(mult*topang+anginc)*0x80)+tr;
@@ -715,8 +715,8 @@ namespace HighlightEffect
                                 for (int qqn = 0; qqn < dimension; qqn++)
                                 {
                                     if (
-                                     (slope1 >= Math.Tan((qqn - 0.0) * rads_per_step - Amount7Scaled15) && slope1 <= Math.Tan((qqn - 0.0) * rads_per_step + Amount7Scaled15))
-                                     || (slope2 >= Math.Tan((qqn - 0.0) * rads_per_step - Amount7Scaled15) && slope2 <= Math.Tan((qqn - 0.0) * rads_per_step + Amount7Scaled15))
+                                     (slope1 >= Math.Tan(qqn * rads_per_step - Amount7Scaled15) && slope1 <= Math.Tan(qqn * rads_per_step + Amount7Scaled15))
+                                     || (slope2 >= Math.Tan(qqn * rads_per_step - Amount7Scaled15) && slope2 <= Math.Tan(qqn * rads_per_step + Amount7Scaled15))
                                        )
                                     {
                                         sr = (int)(rr*(1-mult3)+tr*mult3);
@@ -751,8 +751,8 @@ namespace HighlightEffect
                                 for (qn = 0; qn < dimension; qn++)
                                 {
                                     if (
-                                     (slope1 >= Math.Tan((qn - 0.0) * rads_per_step + hexang - Amount7Scaled15) && slope1 <= Math.Tan((qn - 0.0) * rads_per_step + hexang + Amount7Scaled15))
-                                     || (slope2 >= Math.Tan((qn - 0.0) * rads_per_step - hexang - Amount7Scaled15) && slope2 <= Math.Tan((qn - 0.0) * rads_per_step - hexang + Amount7Scaled15))
+                                     (slope1 >= Math.Tan(qn * rads_per_step + hexang - Amount7Scaled15) && slope1 <= Math.Tan(qn * rads_per_step + hexang + Amount7Scaled15))
+                                     || (slope2 >= Math.Tan(qn * rads_per_step - hexang - Amount7Scaled15) && slope2 <= Math.Tan(qn * rads_per_step - hexang + Amount7Scaled15))
                                        )
                                     {
                                         sr = (int)(rr*(1-mult3)+tr*mult3);
@@ -937,8 +937,8 @@ namespace HighlightEffect
                                 for (qn = 0; qn < dimension; qn++)
                                 {
                                     if (
-                                     (twarp >0 ) && ( slope1 >= Math.Tan((qn - 0.0) * rads_per_step - Amount7Scaled15) && slope1 <= Math.Tan((qn - 0.0) * rads_per_step + Amount7Scaled15))
-                                    || (twarp >0 ) && ( slope2 >= Math.Tan((qn - 0.0) * rads_per_step - Amount7Scaled15) && slope2 <= Math.Tan((qn - 0.0) * rads_per_step + Amount7Scaled15))
+                                     (twarp >0 ) && ( slope1 >= Math.Tan(qn * rads_per_step - Amount7Scaled15) && slope1 <= Math.Tan(qn * rads_per_step + Amount7Scaled15))
+                                    || (twarp >0 ) && ( slope2 >= Math.Tan(qn * rads_per_step - Amount7Scaled15) && slope2 <= Math.Tan(qn * rads_per_step + Amount7Scaled15))
                                        )
                                     {
                                         sr = (int)(rr*(1-cosmulang1)+tr*cosmulang1);
@@ -1083,7 +1083,7 @@ namespace HighlightEffect
                             {
                                 if (twarp <= Amount5Scaled)
                                 {
-                                    if ((dxant2 >= Math.Cosh((layers - 0.0) * rads_per_step - Amount7Scaled15) && dxant2 <= Math.Cosh((layers - 0.0) * rads_per_step + Amount7Scaled15)) || ( dyant2 >= Math.Cosh((layers - 0.0) * rads_per_step - Amount7Scaled15) && dyant2 <= Math.Cosh((layers - 0.0) * rads_per_step + Amount7Scaled15)))
+                                    if ((dxant2 >= Math.Cosh(layers * rads_per_step - Amount7Scaled15) && dxant2 <= Math.Cosh(layers * rads_per_step + Amount7Scaled15)) || ( dyant2 >= Math.Cosh(layers * rads_per_step - Amount7Scaled15) && dyant2 <= Math.Cosh(layers * rads_per_step + Amount7Scaled15)))
                                     {
                                         sr = (int)(rr*(1-cosmulang1)+tr*cosmulang1);
                                         sg = (int)(rg*(1-cosmulang2)+tg*cosmulang2);
@@ -1189,8 +1189,8 @@ namespace HighlightEffect
                                 for (qn = 0; qn < dimension; qn++)
                                 {
                                     if (
-                                     (slope1 >= Math.Tan((qn - 0.0) * rads_per_step - Amount7Scaled15) && slope1 <= Math.Tan((qn - 0.0) * rads_per_step + Amount7Scaled15))
-                                    || (slope2 >= Math.Tan((qn - 0.0) * rads_per_step - Amount7Scaled15) && slope2 <= Math.Tan((qn - 0.0) * rads_per_step + Amount7Scaled15))
+                                     (slope1 >= Math.Tan(qn * rads_per_step - Amount7Scaled15) && slope1 <= Math.Tan(qn * rads_per_step + Amount7Scaled15))
+                                    || (slope2 >= Math.Tan(qn * rads_per_step - Amount7Scaled15) && slope2 <= Math.Tan(qn * rads_per_step + Amount7Scaled15))
                                        )
                                     {
                                         sr = (int)(rr*(1-mult)+tr*mult);
@@ -1215,7 +1215,7 @@ namespace HighlightEffect
                                 {
                                     // Only slope1 is tested here. Steps at 0°, 120° and 240° give
                                     // three lines through the centre, because tan repeats every π.
-                                    if (slope1 >= Math.Tan((qn - 0.0) * rads_per_step - Amount7Scaled15) && slope1 <= Math.Tan((qn - 0.0) * rads_per_step + Amount7Scaled15))
+                                    if (slope1 >= Math.Tan(qn * rads_per_step - Amount7Scaled15) && slope1 <= Math.Tan(qn * rads_per_step + Amount7Scaled15))
                                     {
                                         sr = (int)(rr*(1-mult2)+tr*mult2);
                                         sg = (int)(rg*(1-mult2)+tg*mult2);
@@ -1427,8 +1427,8 @@ namespace HighlightEffect
                                 for (qn = 0; qn < dimension; qn++)
                                 {
                                     if (
-                                     (slope1 >= Math.Tan((qn - 0.0) * rads_per_step - Amount7Scaled15) && slope1 <= Math.Tan((qn - 0.0) * rads_per_step + Amount7Scaled15))
-                                    || (slope2 >= Math.Tan((qn - 0.0) * rads_per_step - Amount7Scaled15) && slope2 <= Math.Tan((qn - 0.0) * rads_per_step + Amount7Scaled15))
+                                     (slope1 >= Math.Tan(qn * rads_per_step - Amount7Scaled15) && slope1 <= Math.Tan(qn * rads_per_step + Amount7Scaled15))
+                                    || (slope2 >= Math.Tan(qn * rads_per_step - Amount7Scaled15) && slope2 <= Math.Tan(qn * rads_per_step + Amount7Scaled15))
                                        )
                                     {
                                         int cosmulangx = (int)(Math.Sin(mult*topang+anginc)*0x80)+tr;
