@@ -300,10 +300,9 @@ namespace HighlightEffect
             int sr = tr; int ssr = tr; int sg = tg; int ssg = tg; int sbb = tb; int ssbb = tb; int sa = ta; int ssa = ta;
 
 
-            int Opacity = Amount11;
             // 255 applies the effect fully and 0 leaves the source unchanged. Example: 128 gives
             // 0.502.
-            double AmountOpacity = Opacity / 255.0;
+            double AmountOpacity = Amount11 / 255.0;
             double AmountInvert = (1 - AmountOpacity);
 
             // Angle constants: anginc is 120°, ang23 240°, tpi6 60°, tpi12 30°, ang36 5°, ang5
@@ -431,7 +430,7 @@ namespace HighlightEffect
                     // mult runs from 0 at the centre to just under 1 on the inner radius and keeps
                     // growing beyond it. The +0.1 keeps the divisor nonzero when Amount4Scaled is
                     // 0. Example: twarp 14 with Amount4Scaled 28 gives 14/28.1, about 0.498.
-                    double mult = (double)twarp / (double)(Amount4Scaled + 0.1);
+                    double mult = twarp / (Amount4Scaled + 0.1);
 
                     //rainbow
                     double cosmulang1 = Math.Sin(mult*topang+ang23);
@@ -444,10 +443,10 @@ namespace HighlightEffect
 
                     // mult6 reaches 1 at a third of the inner radius, which matches the twarp <=
                     // Amount4Scaled/3 glow in the 6 way mist.
-                    double mult6 = twarp*3 / (double)(Amount4Scaled + 0.1);
+                    double mult6 = twarp*3 / (Amount4Scaled + 0.1);
 
-                    double mult2 = twarp / (double)(Amount5Scaled + 0.1);
-                    double mult3 = twarp / (double)(Amount6Scaled + 0.1);
+                    double mult2 = twarp / (Amount5Scaled + 0.1);
+                    double mult3 = twarp / (Amount6Scaled + 0.1);
                     // These slopes feed the ray tests. When AmountX or AmountY is 0, the double
                     // division yields infinity, or NaN at the centre itself. Comparisons with NaN
                     // are false, so the centre pixel never matches a slope test.
