@@ -306,7 +306,7 @@ namespace HighlightEffect
             double AmountInvert = (1 - AmountOpacity);
 
             // Angle constants: anginc is 120°, ang23 240°, tpi6 60°, tpi12 30°, ang36 5°, ang5
-            // 72°, PI10 18°. tant is tan 60° and tan18 is tan 30°.
+            // 72°, PI10 18°. tant is tan 60°.
             double topang = Math.PI*2;
             double halfang = Math.PI*1/2;
             double quartang = Math.PI/4;
@@ -318,7 +318,7 @@ namespace HighlightEffect
             double ang36 = Math.PI/36;
 
             double tant = Math.Tan(tpi6);
-            double tan18 = Math.Tan(tpi12);
+            double tan30 = Math.Tan(tpi12);
             double ang5 = topang/5;
             double PI10 = Math.PI/10;
 
@@ -838,13 +838,13 @@ namespace HighlightEffect
                                 int divtwarp = twarp;
                                 if (divtwarp == 0)
                                 {divtwarp = 1;}
-                                // tan18 is tan(π/6). The lines at ±30° plus the band around
+                                // The lines at ±30° plus the band around
                                 // AmountX = 0 give six spokes 60° apart.
                                 int hexwidth1 = (int)((Amount5Scaled*Amount7/divtwarp));
                                 //hex
                                 if (
-                                   (( AmountY >= tan18*AmountX-hexwidth1)&&(AmountY <= tan18*AmountX+hexwidth1))
-                                || (( AmountY >= tan18*-AmountX-hexwidth1)&&(AmountY <= tan18*-AmountX+hexwidth1))
+                                   (( AmountY >= tan30*AmountX-hexwidth1)&&(AmountY <= tan30*AmountX+hexwidth1))
+                                || (( AmountY >= tan30*-AmountX-hexwidth1)&&(AmountY <= tan30*-AmountX+hexwidth1))
                                 || (( AmountX >= -hexwidth1)&&(AmountX <= hexwidth1))
                                  )
                                 {
@@ -904,8 +904,8 @@ namespace HighlightEffect
                                 int hexwidth1a = (int)(((Amount6Scaled-twarp)*Amount7*(twarp/2))/divtwarp);
                                 //hex
                                 if (
-                                   (( AmountY >= tan18*AmountX-hexwidth1a)&&(AmountY <= tan18*AmountX+hexwidth1a))
-                                || (( AmountY >= tan18*-AmountX-hexwidth1a)&&(AmountY <= tan18*-AmountX+hexwidth1a))
+                                   (( AmountY >= tan30*AmountX-hexwidth1a)&&(AmountY <= tan30*AmountX+hexwidth1a))
+                                || (( AmountY >= tan30*-AmountX-hexwidth1a)&&(AmountY <= tan30*-AmountX+hexwidth1a))
                                 || (( AmountX >= -hexwidth1a)&&(AmountX <= hexwidth1a))
                                  )
                                 {
@@ -965,8 +965,8 @@ namespace HighlightEffect
                                 int diir = (int)(((Amount5Scaled*Amount7)-twarp)/(puper));
 
                                 if (
-                                   (( AmountY >= tan18*AmountX-diir)&&(AmountY <= tan18*AmountX+diir))
-                                || (( AmountY >= tan18*-AmountX-diir)&&(AmountY <= tan18*-AmountX+diir))
+                                   (( AmountY >= tan30*AmountX-diir)&&(AmountY <= tan30*AmountX+diir))
+                                || (( AmountY >= tan30*-AmountX-diir)&&(AmountY <= tan30*-AmountX+diir))
                                 || (( AmountX >= -diir)&&(AmountX <= diir))
                                  )
                                 {
