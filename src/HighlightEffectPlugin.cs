@@ -1103,15 +1103,15 @@ namespace HighlightEffect
                                 // Atan2 of |AmountY| folds the lower half onto the upper half,
                                 // giving 0..π. Spokes at 0°, 90° and 180° therefore cover both
                                 // half-planes.
-                                double Amount3more = Math.Atan2(Math.Abs(AmountY),AmountX);
+                                double foldedangle = Math.Atan2(Math.Abs(AmountY),AmountX);
                                 Amount7Scaled15 = Amount7Scaled*Math.PI/20;
                                 double Amount7S15more = Amount7Scaled15*0.25;
                                 // quadafin is 0 on the spoke's centre line and 1 at its edge, so
                                 // the spoke fades into the source. Example with width 2: π/10*0.25
                                 // gives a half-width of about 0.0785 rad (4.5°). Width 0 leaves the
                                 // centre line alone, and the floor of 1e-9 keeps 0/0 off it.
-                                double quadafin = Math.Abs(((Amount3more - halfang*quadlayers)/Math.Max(Amount7S15more, 1e-9)));
-                                if ((twarp <= Amount6Scaled)&&(Amount3more >= (quadlayers * halfang)-Amount7S15more)&&(Amount3more <= (quadlayers * halfang)+Amount7S15more))
+                                double quadafin = Math.Abs(((foldedangle - halfang*quadlayers)/Math.Max(Amount7S15more, 1e-9)));
+                                if ((twarp <= Amount6Scaled)&&(foldedangle >= (quadlayers * halfang)-Amount7S15more)&&(foldedangle <= (quadlayers * halfang)+Amount7S15more))
                                 {
                                     sr = (int)(rr*(1-cosmulang1)+tr*cosmulang1);
                                     sg = (int)(rg*(1-cosmulang2)+tg*cosmulang2);
@@ -1236,7 +1236,7 @@ namespace HighlightEffect
                             {
                                 // With |AmountY| folded, the jj centres at 30°+60°·jj give rays at
                                 // 30°, 90° and 150° in the upper half and their mirrors below.
-                                double Amount3more = Math.Atan2(Math.Abs(AmountY),AmountX);
+                                double foldedangle = Math.Atan2(Math.Abs(AmountY),AmountX);
                                 Amount7Scaled15 = Amount7Scaled*Math.PI/20;
                                 double Amount7S15more = Amount7Scaled15*0.5;
                                 double Amount7S15more2 = Amount7Scaled15*0.25;
@@ -1244,10 +1244,10 @@ namespace HighlightEffect
                                 // quarter of Amount7Scaled15, the middle layer half, and the inner
                                 // layer all of it, so the rays widen toward the centre. At width 0,
                                 // the floor of 1e-9 keeps 0/0 off the centre lines.
-                                double quadafin = Math.Abs(((Amount3more - tpi12 - tpi6*jj)/Math.Max(Amount7Scaled15, 1e-9)));
-                                double quadafin2 = Math.Abs(((Amount3more - tpi12 - tpi6*jj)/Math.Max(Amount7S15more, 1e-9)));
-                                double quadafin3 = Math.Abs(((Amount3more - tpi12 - tpi6*jj)/Math.Max(Amount7S15more2, 1e-9)));
-                                if ((twarp <= Amount6Scaled)&&(Amount3more >= (jj * tpi6)+tpi12-Amount7S15more2)&&(Amount3more <= (jj * tpi6)+tpi12+Amount7S15more2))
+                                double quadafin = Math.Abs(((foldedangle - tpi12 - tpi6*jj)/Math.Max(Amount7Scaled15, 1e-9)));
+                                double quadafin2 = Math.Abs(((foldedangle - tpi12 - tpi6*jj)/Math.Max(Amount7S15more, 1e-9)));
+                                double quadafin3 = Math.Abs(((foldedangle - tpi12 - tpi6*jj)/Math.Max(Amount7S15more2, 1e-9)));
+                                if ((twarp <= Amount6Scaled)&&(foldedangle >= (jj * tpi6)+tpi12-Amount7S15more2)&&(foldedangle <= (jj * tpi6)+tpi12+Amount7S15more2))
                                 {
                                     sr = (int)(rr*(1-mult3)+tr*mult3);
                                     sg = (int)(rg*(1-mult3)+tg*mult3);
@@ -1265,7 +1265,7 @@ namespace HighlightEffect
                                     ha = (int)(a*quadafin3+ssa*(1-quadafin3));
                                 }
 
-                                if ((twarp <= Amount5Scaled)&&(Amount3more >= (jj * tpi6)+tpi12-Amount7S15more)&&(Amount3more <= (jj * tpi6)+tpi12+Amount7S15more))
+                                if ((twarp <= Amount5Scaled)&&(foldedangle >= (jj * tpi6)+tpi12-Amount7S15more)&&(foldedangle <= (jj * tpi6)+tpi12+Amount7S15more))
                                 {
                                     sr = (int)(rr*(1-mult2)+tr*mult2);
                                     sg = (int)(rg*(1-mult2)+tg*mult2);
@@ -1284,7 +1284,7 @@ namespace HighlightEffect
                                 }
 
 
-                                if ((twarp <= Amount4Scaled)&&(Amount3more >= (jj * tpi6)+tpi12-Amount7Scaled15)&&(Amount3more <= (jj * tpi6)+tpi12+Amount7Scaled15))
+                                if ((twarp <= Amount4Scaled)&&(foldedangle >= (jj * tpi6)+tpi12-Amount7Scaled15)&&(foldedangle <= (jj * tpi6)+tpi12+Amount7Scaled15))
                                 {
                                     sr = (int)(rr*(1-mult)+tr*mult);
                                     sg = (int)(rg*(1-mult)+tg*mult);
@@ -1326,11 +1326,11 @@ namespace HighlightEffect
                             // them on the vertical axis.
                             for (int jh = -2; jh < 3; jh++)
                             {
-                                double Slope17 = Math.Atan2(AmountY,Math.Abs(AmountX));
+                                double foldedangle = Math.Atan2(AmountY,Math.Abs(AmountX));
                                 Amount7Scaled15 = Amount7Scaled*Math.PI/180;
-                                double anot17 =  Math.Abs((Slope17 - PI10 - ang5*jh)/Math.Max(Amount7Scaled15, 1e-9));
+                                double anot17 =  Math.Abs((foldedangle - PI10 - ang5*jh)/Math.Max(Amount7Scaled15, 1e-9));
 
-                                if ((twarp <= Amount6Scaled)&&(Slope17 >= (jh * ang5)+PI10-Amount7Scaled15)&&(Slope17 <= (jh * ang5)+PI10+Amount7Scaled15))
+                                if ((twarp <= Amount6Scaled)&&(foldedangle >= (jh * ang5)+PI10-Amount7Scaled15)&&(foldedangle <= (jh * ang5)+PI10+Amount7Scaled15))
                                 {
                                     sr = (int)(rr*(1-mult3)+tr*mult3);
                                     sg = (int)(rg*(1-mult3)+tg*mult3);
@@ -1354,7 +1354,7 @@ namespace HighlightEffect
                             {
                                 for (int jj = -2; jj < 3; jj++)
                                 {
-                                    double Slope17 = Math.Atan2(AmountY,Math.Abs(AmountX));
+                                    double foldedangle = Math.Atan2(AmountY,Math.Abs(AmountX));
                                     Amount7Scaled15 = Amount7Scaled*Math.PI/9;
                                     // The band half-width is the cube of (1-mult2)*w*π/9, so rays
                                     // thin sharply toward the middle radius. Example with width 2:
@@ -1362,14 +1362,14 @@ namespace HighlightEffect
                                     // rad halfway out.
                                     double anot27 = (1-mult2) * Amount7Scaled15;
                                     double analogy = (anot27*anot27*anot27);
-                                    double ba = Math.Abs(Slope17 - ((jj * ang5) + PI10));
+                                    double ba = Math.Abs(foldedangle - ((jj * ang5) + PI10));
                                     // (ba+analogy)-(ba-analogy) equals 2*analogy, so fab runs from
                                     // 0 on the ray centre to 0.5 at the band edge. At width 0,
                                     // the floor of 1e-9 keeps 0/0 off the ray centre.
                                     double vb = (ba+analogy-(ba-analogy));
                                     double fab = (ba/Math.Max(vb, 1e-9));
 
-                                    if ((Slope17 >= (jj * ang5)+PI10-analogy)&&(Slope17 <= (jj * ang5)+PI10+analogy))
+                                    if ((foldedangle >= (jj * ang5)+PI10-analogy)&&(foldedangle <= (jj * ang5)+PI10+analogy))
                                     {
                                         sr = (int)(rr*(1-mult3)+tr*mult3);
                                         sg = (int)(rg*(1-mult3)+tg*mult3);
