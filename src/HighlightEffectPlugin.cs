@@ -987,7 +987,7 @@ namespace HighlightEffect
                         case 5://Saturn
 
                             // This stops the ring from starting inside the planet. It has to come
-                            // before Venus_Cos_Factor, so every pixel gets the clamped value.
+                            // before ring_factor, so every pixel gets the clamped value.
                             if (Amount5Scaled < Amount4Scaled)
                             {
                                 Amount5Scaled = Amount4Scaled;
@@ -996,11 +996,11 @@ namespace HighlightEffect
                             // radius. It uses the middle radius clamped above. Equal middle and
                             // outer radii count as 1 apart, so that one-pixel ring is the primary
                             // colour.
-                            double Venus_Cos_Factor = (double)(twarp-Amount5Scaled)/(double)Math.Max(Amount6Scaled-Amount5Scaled, 1);
+                            double ring_factor = (double)(twarp-Amount5Scaled)/(double)Math.Max(Amount6Scaled-Amount5Scaled, 1);
                             // Across the planet disc this runs from 0 at the centre (secondary
                             // colour) to 1 at the inner radius (primary colour). An inner radius of
                             // 0 counts as 1.
-                            double cosmulang9 = (double)dist/(double)Math.Max(Amount4Scaled, 1);
+                            double planet_factor = (double)dist/(double)Math.Max(Amount4Scaled, 1);
                             // The three blocks must run in this order. The ring half with AmountY
                             // > 0 is painted first and the disc covers it. The other half is
                             // painted after the disc and lies over it, so the ring seems to pass
@@ -1013,24 +1013,24 @@ namespace HighlightEffect
                                 // 1, so the modulus never divides by zero.
                                 if (AmountY > 0 && twarp >= Amount5Scaled && twarp <= Amount6Scaled && twarp%(int)(Amount7Scaled+1) > 0)
                                 {
-                                    hr = (int)(pr*(1-Venus_Cos_Factor)+tr*Venus_Cos_Factor);
-                                    hg = (int)(pg*(1-Venus_Cos_Factor)+tg*Venus_Cos_Factor);
-                                    hb = (int)(pb*(1-Venus_Cos_Factor)+tb*Venus_Cos_Factor);
-                                    ha = (int)(pa*(1-Venus_Cos_Factor)+ta*Venus_Cos_Factor);
+                                    hr = (int)(pr*(1-ring_factor)+tr*ring_factor);
+                                    hg = (int)(pg*(1-ring_factor)+tg*ring_factor);
+                                    hb = (int)(pb*(1-ring_factor)+tb*ring_factor);
+                                    ha = (int)(pa*(1-ring_factor)+ta*ring_factor);
                                 }
                                 if (dist <= Amount4Scaled)
                                 {
-                                    hr = (int)(rr*(1-cosmulang9)+pr*cosmulang9);
-                                    hg = (int)(rg*(1-cosmulang9)+pg*cosmulang9);
-                                    hb = (int)(rb*(1-cosmulang9)+pb*cosmulang9);
-                                    ha = (int)(ra*(1-cosmulang9)+pa*cosmulang9);
+                                    hr = (int)(rr*(1-planet_factor)+pr*planet_factor);
+                                    hg = (int)(rg*(1-planet_factor)+pg*planet_factor);
+                                    hb = (int)(rb*(1-planet_factor)+pb*planet_factor);
+                                    ha = (int)(ra*(1-planet_factor)+pa*planet_factor);
                                 }
                                 if (AmountY <= 0 && twarp >= Amount5Scaled && twarp <= Amount6Scaled && twarp%(int)(Amount7Scaled+1) > 0)
                                 {
-                                    hr = (int)(pr*(1-Venus_Cos_Factor)+tr*Venus_Cos_Factor);
-                                    hg = (int)(pg*(1-Venus_Cos_Factor)+tg*Venus_Cos_Factor);
-                                    hb = (int)(pb*(1-Venus_Cos_Factor)+tb*Venus_Cos_Factor);
-                                    ha = (int)(pa*(1-Venus_Cos_Factor)+ta*Venus_Cos_Factor);
+                                    hr = (int)(pr*(1-ring_factor)+tr*ring_factor);
+                                    hg = (int)(pg*(1-ring_factor)+tg*ring_factor);
+                                    hb = (int)(pb*(1-ring_factor)+tb*ring_factor);
+                                    ha = (int)(pa*(1-ring_factor)+ta*ring_factor);
                                 }
 
                             }
@@ -1040,24 +1040,24 @@ namespace HighlightEffect
                             {
                                 if (AmountX > 0 && twarp >= Amount5Scaled && twarp <= Amount6Scaled && twarp%(int)(Amount7Scaled+1) > 0)
                                 {
-                                    hr = (int)(pr*(1-Venus_Cos_Factor)+tr*Venus_Cos_Factor);
-                                    hg = (int)(pg*(1-Venus_Cos_Factor)+tg*Venus_Cos_Factor);
-                                    hb = (int)(pb*(1-Venus_Cos_Factor)+tb*Venus_Cos_Factor);
-                                    ha = (int)(pa*(1-Venus_Cos_Factor)+ta*Venus_Cos_Factor);
+                                    hr = (int)(pr*(1-ring_factor)+tr*ring_factor);
+                                    hg = (int)(pg*(1-ring_factor)+tg*ring_factor);
+                                    hb = (int)(pb*(1-ring_factor)+tb*ring_factor);
+                                    ha = (int)(pa*(1-ring_factor)+ta*ring_factor);
                                 }
                                 if (dist <= Amount4Scaled)
                                 {
-                                    hr = (int)(rr*(1-cosmulang9)+pr*cosmulang9);
-                                    hg = (int)(rg*(1-cosmulang9)+pg*cosmulang9);
-                                    hb = (int)(rb*(1-cosmulang9)+pb*cosmulang9);
-                                    ha = (int)(ra*(1-cosmulang9)+pa*cosmulang9);
+                                    hr = (int)(rr*(1-planet_factor)+pr*planet_factor);
+                                    hg = (int)(rg*(1-planet_factor)+pg*planet_factor);
+                                    hb = (int)(rb*(1-planet_factor)+pb*planet_factor);
+                                    ha = (int)(ra*(1-planet_factor)+pa*planet_factor);
                                 }
                                 if (AmountX <= 0 && twarp >= Amount5Scaled && twarp <= Amount6Scaled && twarp%(int)(Amount7Scaled+1) > 0)
                                 {
-                                    hr = (int)(pr*(1-Venus_Cos_Factor)+tr*Venus_Cos_Factor);
-                                    hg = (int)(pg*(1-Venus_Cos_Factor)+tg*Venus_Cos_Factor);
-                                    hb = (int)(pb*(1-Venus_Cos_Factor)+tb*Venus_Cos_Factor);
-                                    ha = (int)(pa*(1-Venus_Cos_Factor)+ta*Venus_Cos_Factor);
+                                    hr = (int)(pr*(1-ring_factor)+tr*ring_factor);
+                                    hg = (int)(pg*(1-ring_factor)+tg*ring_factor);
+                                    hb = (int)(pb*(1-ring_factor)+tb*ring_factor);
+                                    ha = (int)(pa*(1-ring_factor)+ta*ring_factor);
                                 }
                             }
 
