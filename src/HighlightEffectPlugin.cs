@@ -805,20 +805,20 @@ namespace HighlightEffect
                                 // Spike width is inversely proportional to distance, so the spines
                                 // taper outward. Example: inner radius 28 and width 2 give
                                 // 56/twarp, which is 4 at twarp 14 and 2 at twarp 28.
-                                int helenium = (int)((Amount4Scaled*Amount7/divtwarp));
-                                int helenium2 = (int)((Amount4Scaled*Amount7*2)/divtwarp);
+                                int spikewidth = (int)((Amount4Scaled*Amount7/divtwarp));
+                                int spikewidth2 = (int)((Amount4Scaled*Amount7*2)/divtwarp);
                                 // The lines sit at 15°, 45° and 75° and are mirrored by -AmountX.
                                 // The band is a vertical offset around y = kx, so its thickness
                                 // across the line is h/√(1+k²). At k ≈ 3.73 the 75° line would be
-                                // about a third as thick as the 45° one, and helenium2 doubles its
+                                // about a third as thick as the 45° one, and spikewidth2 doubles its
                                 // offset.
                                 double di = tpi12/2;
-                                if ((( AmountY >= Math.Tan(di)*AmountX-helenium)&&(AmountY <= Math.Tan(di)*AmountX+helenium))
-                                 || (( AmountY >= Math.Tan(quartang)*AmountX-helenium)&&(AmountY <= Math.Tan(quartang)*AmountX+helenium))
-                                 || (( AmountY >= Math.Tan(quartang+tpi12)*AmountX-helenium2)&&(AmountY <= Math.Tan(quartang+tpi12)*AmountX+helenium2))
-                                 || (( AmountY >= Math.Tan(di)*-AmountX-helenium)&&(AmountY <= Math.Tan(di)*-AmountX+helenium))
-                                 || (( AmountY >= Math.Tan(quartang)*-AmountX-helenium)&&(AmountY <= Math.Tan(quartang)*-AmountX+helenium))
-                                 || (( AmountY >= Math.Tan(quartang+tpi12)*-AmountX-helenium2)&&(AmountY <= Math.Tan(quartang+tpi12)*-AmountX+helenium2))
+                                if ((( AmountY >= Math.Tan(di)*AmountX-spikewidth)&&(AmountY <= Math.Tan(di)*AmountX+spikewidth))
+                                 || (( AmountY >= Math.Tan(quartang)*AmountX-spikewidth)&&(AmountY <= Math.Tan(quartang)*AmountX+spikewidth))
+                                 || (( AmountY >= Math.Tan(quartang+tpi12)*AmountX-spikewidth2)&&(AmountY <= Math.Tan(quartang+tpi12)*AmountX+spikewidth2))
+                                 || (( AmountY >= Math.Tan(di)*-AmountX-spikewidth)&&(AmountY <= Math.Tan(di)*-AmountX+spikewidth))
+                                 || (( AmountY >= Math.Tan(quartang)*-AmountX-spikewidth)&&(AmountY <= Math.Tan(quartang)*-AmountX+spikewidth))
+                                 || (( AmountY >= Math.Tan(quartang+tpi12)*-AmountX-spikewidth2)&&(AmountY <= Math.Tan(quartang+tpi12)*-AmountX+spikewidth2))
                                  )
                                 {
                                     sr = (int)(rr*(1-mult)+tr*mult);
@@ -867,12 +867,12 @@ namespace HighlightEffect
                                 // tant is tan(π/3). The lines at ±60° plus the band around AmountY
                                 // = 0 give six spokes, turned 30° from the middle-radius set.
                                 int hexwidth = (int)((Amount6Scaled*Amount7Scaled/divtwarp));
-                                int miin_max_and_width = (int)((Amount6Scaled*Amount7Scaled2/divtwarp));
+                                int halfhexwidth = (int)((Amount6Scaled*Amount7Scaled2/divtwarp));
                                 //hex
                                 if (
                                    (( AmountY >= tant*AmountX-hexwidth)&&(AmountY <= tant*AmountX+hexwidth))
                                 || (( AmountY >= tant*-AmountX-hexwidth)&&(AmountY <= tant*-AmountX+hexwidth))
-                                || (( AmountY >= -miin_max_and_width)&&(AmountY <= miin_max_and_width))
+                                || (( AmountY >= -halfhexwidth)&&(AmountY <= halfhexwidth))
                                  )
                                 {
                                     sr = (int)(rr*(1-mult3)+tr*mult3);
@@ -959,15 +959,15 @@ namespace HighlightEffect
                             if (twarp <= Amount5Scaled)
                             {
                                 //blur 1
-                                int puper = (int)(twarp*twarp/((Amount7Scaled+1)*lamp)); if (puper==0){puper=1;}
-                                // diir narrows as puper grows. With the numbers above it is
+                                int taper = (int)(twarp*twarp/((Amount7Scaled+1)*lamp)); if (taper==0){taper=1;}
+                                // blurwidth narrows as taper grows. With the numbers above it is
                                 // (112-20)/9, so 10.
-                                int diir = (int)(((Amount5Scaled*Amount7)-twarp)/(puper));
+                                int blurwidth = (int)(((Amount5Scaled*Amount7)-twarp)/(taper));
 
                                 if (
-                                   (( AmountY >= tan30*AmountX-diir)&&(AmountY <= tan30*AmountX+diir))
-                                || (( AmountY >= tan30*-AmountX-diir)&&(AmountY <= tan30*-AmountX+diir))
-                                || (( AmountX >= -diir)&&(AmountX <= diir))
+                                   (( AmountY >= tan30*AmountX-blurwidth)&&(AmountY <= tan30*AmountX+blurwidth))
+                                || (( AmountY >= tan30*-AmountX-blurwidth)&&(AmountY <= tan30*-AmountX+blurwidth))
+                                || (( AmountX >= -blurwidth)&&(AmountX <= blurwidth))
                                  )
                                 {
                                     sr = (int)(rr*(1-cosmulang1)+tr*cosmulang1);
@@ -1361,15 +1361,15 @@ namespace HighlightEffect
                                     // 0.698 cubed gives 0.340 rad at the centre and about 0.042
                                     // rad halfway out.
                                     double anot27 = (1-mult2) * Amount7Scaled15;
-                                    double analogy = (anot27*anot27*anot27);
+                                    double raywidth = (anot27*anot27*anot27);
                                     double ba = Math.Abs(foldedangle - ((jj * ang5) + PI10));
-                                    // (ba+analogy)-(ba-analogy) equals 2*analogy, so fab runs from
+                                    // (ba+raywidth)-(ba-raywidth) equals 2*raywidth, so fab runs from
                                     // 0 on the ray centre to 0.5 at the band edge. At width 0,
                                     // the floor of 1e-9 keeps 0/0 off the ray centre.
-                                    double vb = (ba+analogy-(ba-analogy));
+                                    double vb = (ba+raywidth-(ba-raywidth));
                                     double fab = (ba/Math.Max(vb, 1e-9));
 
-                                    if ((foldedangle >= (jj * ang5)+PI10-analogy)&&(foldedangle <= (jj * ang5)+PI10+analogy))
+                                    if ((foldedangle >= (jj * ang5)+PI10-raywidth)&&(foldedangle <= (jj * ang5)+PI10+raywidth))
                                     {
                                         sr = (int)(rr*(1-mult3)+tr*mult3);
                                         sg = (int)(rg*(1-mult3)+tg*mult3);
